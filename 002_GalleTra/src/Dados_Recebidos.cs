@@ -1,0 +1,60 @@
+using System;
+
+namespace GalleTra
+{
+    /// <summary>
+    /// Keeps a static count of live instances: incremented in the constructor, decremented in
+    /// Dispose.
+    /// </summary>
+    public class Dados_Recebidos
+    {
+        protected static int iNumberOfInstances = 0;
+
+        public static int NumberOfInstances
+        {
+            get { return iNumberOfInstances; }
+        }
+        protected string sNome = String.Empty;
+        protected string sLinha_Enviada = String.Empty;
+        protected DateTime dtUltimaRecepcao = DateTime.Now;
+
+        public string Nome
+        {
+            get { return sNome; }
+            set { sNome = value; }
+        }
+        public string Linha_Enviada
+        {
+            get { return sLinha_Enviada; }
+            set { sLinha_Enviada = value; }
+        }
+        public DateTime UltimaRecepcao
+        {
+            get { return dtUltimaRecepcao; }
+            set { dtUltimaRecepcao = value; }
+        }
+        
+        public Dados_Recebidos(string _sNome)
+        {
+            sNome = _sNome;
+            // The counter is changed without locking, so concurrent creation or disposal can lose
+            // counts.
+            iNumberOfInstances ++;
+        }
+
+        /// <summary>
+        /// Calling Dispose twice decrements the counter twice; the finalizer runs only if Dispose
+        /// was never called.
+        /// </summary>
+        public void Dispose()
+        {
+            iNumberOfInstances--;
+            GC.SuppressFinalize(this);
+        }
+
+        ~Dados_Recebidos()
+        {
+            Dispose();
+        }
+    }
+}
