@@ -54,7 +54,7 @@ namespace GalleTra
 
             switch (this.connectiontype)
             {
-                case BeltaroConnection.DBType.SQLSERVER:
+                case BeltaroConnection.DBType.SQLServer:
                     if (dirconn.Transaction == null)
                         cmd = new System.Data.SqlClient.SqlCommand(strSQL, dirconn.Connection as System.Data.SqlClient.SqlConnection);
                     else

@@ -160,14 +160,14 @@ namespace GalleTra
                     switch(sTipoBancoDados.ToUpper())
                     {
                         case "SQLSERVER" :
-                            this.connectiontype = BeltaroConnection.DBType.SQLSERVER ;
+                            this.connectiontype = BeltaroConnection.DBType.SQLServer ;
                             break;
                         case "Oracle" :
-                            this.connectiontype = BeltaroConnection.DBType.POSTGRES ;
+                            this.connectiontype = BeltaroConnection.DBType.Oracle ;
                             break;
                     }
 
-                    if (this.ConnectionType == BeltaroConnection.DBType.POSTGRES)
+                    if (this.ConnectionType == BeltaroConnection.DBType.Oracle)
                     {
                         this.connectionstring = string.Format("Server={0};Port={1};Database={2};User ID={3};Password={4};Encoding=UNICODE;", sServidor, iPort, sBaseDados, sUsuario, sSenha);
                     }
@@ -176,7 +176,7 @@ namespace GalleTra
                         this.connectionstring = string.Format("Data Source={0};#SECUNDARIO#Initial Catalog={1};User ID={2};Password={3};Current Language=us_english; Connection Timeout=" + (bTestes ? 1 : iTimeOut), sServidor, sBaseDados, sUsuario, sSenha);
                     }
 
-                    if (this.ConnectionType == BeltaroConnection.DBType.SQLSERVER && sServidor_Secundario != null && sServidor_Secundario.Trim() != string.Empty)
+                    if (this.ConnectionType == BeltaroConnection.DBType.SQLServer && sServidor_Secundario != null && sServidor_Secundario.Trim() != string.Empty)
                     {
                         connectionstring = connectionstring.Replace("#SECUNDARIO#", "Failover Partner=" + sServidor_Secundario + ";" + "Network=dbmssocn;");
                     }

@@ -27,7 +27,7 @@ namespace GalleTra
             {
                 switch (this.connectiontype)
                 {
-                    case BeltaroConnection.DBType.SQLSERVER:
+                    case BeltaroConnection.DBType.SQLServer:
                     (this.da as System.Data.SqlClient.SqlDataAdapter).Fill(ds);
                     break;
                 }

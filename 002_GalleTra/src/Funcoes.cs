@@ -650,15 +650,13 @@ namespace GalleTra
             }
             else if (string.Equals(sFormato, "YYMMDD"))
             {
-                // In this format the characters are read from the end back to the start, so
-                // "240524" becomes "2024/05/24", which StrToDateTime does not read as
-                // day/month/year.
-                sDataHora = "20" + sDataHora.Substring(4, 2) + "/" + sDataHora.Substring(2, 2) + "/" + sDataHora.Substring(0, 2);
+                // The year comes first, so "240524" becomes 24/05/2024.
+                sDataHora = sDataHora.Substring(4, 2) + "/" + sDataHora.Substring(2, 2) + "/20" + sDataHora.Substring(0, 2);
             }
             else if (string.Equals(sFormato, "YYMMDDHHMM"))
             {
                 bHora = true;
-                sDataHora = "20" + sDataHora.Substring(4, 2) + "/" + sDataHora.Substring(2, 2) + "/" + sDataHora.Substring(0, 2) + " "
+                sDataHora = sDataHora.Substring(4, 2) + "/" + sDataHora.Substring(2, 2) + "/20" + sDataHora.Substring(0, 2) + " "
                     + sDataHora.Substring(6, 2) + ":" + sDataHora.Substring(8, 2) + ":00";
             }
             else if (string.Equals(sFormato, "DDMMYYYYHHMMSS"))
