@@ -139,9 +139,9 @@ namespace GalleTra
 
                 using (ZipFile zip = new ZipFile())
                 {
-                    zip.AddFile(sDiretorio_Origem + sNome_Arquivo, "");
                     if (sPassword.Trim() != string.Empty)
                         zip.Password = sPassword.Trim();
+                    zip.AddFile(sDiretorio_Origem + sNome_Arquivo, "");
                     zip.Encryption = EncryptionAlgorithm.PkzipWeak;
                     zip.CompressionLevel = CompressionLevel.BestCompression;
                     zip.UseZip64WhenSaving = Zip64Option.AsNecessary;
@@ -220,7 +220,7 @@ namespace GalleTra
         }
     
         /// <summary>
-        /// Todos os arquivos do diretório serão compactados em um arquivo chamado "" e que ficará dentro do próprio diretório.
+        /// Todos os arquivos do diretório serão compactados em um arquivo PASTA.zip, ao lado do diretório, que é apagado.
         /// </summary>
         /// <param name="sMensagem"></param>
         /// <param name="sDiretorio_Origem"></param>
@@ -233,7 +233,7 @@ namespace GalleTra
         
 
         /// <summary>
-        /// Todos os arquivos do diretório serão compactados em um arquivo chamado "" e que ficará dentro do próprio diretório.
+        /// Todos os arquivos do diretório serão compactados em um arquivo PASTA.zip, ao lado do diretório, que é apagado.
         /// </summary>
         /// <param name="sMensagem"></param>
         /// <param name="sDiretorio_Origem"></param>
@@ -258,7 +258,7 @@ namespace GalleTra
                         CompactFile.CompressionLevel = CompressionLevel.BestCompression;
                         CompactFile.Encryption = EncryptionAlgorithm.PkzipWeak;
                         CompactFile.UseZip64WhenSaving = Zip64Option.AsNecessary;
-                        CompactFile.Save(sDiretorio_Origem + sExtensao);
+                        CompactFile.Save(Path.GetDirectoryName(sDiretorio_Origem) + sExtensao);
                         CompactFile.Dispose();
                     }
 
@@ -364,7 +364,7 @@ namespace GalleTra
             {
 
 				string arquivoZip = nomeZip + sExtensao, strOrigem = sDiretorio_Destino;
-				string diretorioATualizado = oFuncoes.IncludeTrailingPathDelimiter(Path.GetDirectoryName(sDiretorio_Destino).Substring(0, Path.GetDirectoryName(sDiretorio_Destino).LastIndexOf("\\")));
+				string diretorioATualizado = oFuncoes.IncludeTrailingPathDelimiter(Path.GetDirectoryName(sDiretorio_Destino).Substring(0, Path.GetDirectoryName(sDiretorio_Destino).LastIndexOf(Path.DirectorySeparatorChar)));
 
                 if (File.Exists(diretorioATualizado + arquivoZip)) File.Delete(diretorioATualizado + arquivoZip);
                 if (File.Exists(sDiretorio_Destino + arquivoZip)) File.Delete(sDiretorio_Destino + arquivoZip);

@@ -1566,9 +1566,9 @@ namespace GalleTra
 
         public string Diretorio_Padrao()
         {
-            // Takes the parent of the executable folder by cutting at the last backslash, then
+            // Takes the parent of the executable folder by cutting at the last separator, then
             // adds the trailing separator.
-            return IncludeTrailingPathDelimiter(System.IO.Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location).Substring(0, System.IO.Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location).LastIndexOf("\\")));
+            return IncludeTrailingPathDelimiter(System.IO.Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location).Substring(0, System.IO.Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location).LastIndexOf(System.IO.Path.DirectorySeparatorChar)));
         }
 
         /// <summary>
