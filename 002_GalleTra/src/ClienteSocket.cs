@@ -173,12 +173,11 @@ namespace GalleTra
                 mySocket.ReceiveBufferSize = 100 * 1024;
                 mySocket.SendBufferSize = 100 * 1024;
 
-                mySocket.BeginConnect(ip, remotePort, OnClientConnect, null);
-
-                // The flag is set after BeginConnect returns; the callback can already have run
-                // and cleared it.
+                // The flag is set before BeginConnect, whose callback can run before it returns.
                 varConnecting = true;
                 varConnected = false;
+
+                mySocket.BeginConnect(ip, remotePort, OnClientConnect, null);
 
                 return true;
             }
