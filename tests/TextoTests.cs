@@ -364,6 +364,8 @@ public class TextoTests
         Assert.False(Funcoes.IsSingleInstance(sAplicacao));
 
         Assert.Equal(Dns.GetHostName(), oFuncoes.Nome_Computador());
+        string sIP = oFuncoes.IP_Maquina();
+        Assert.True(sIP == "" || Array.Exists(Dns.GetHostAddresses(Dns.GetHostName()), o => o.ToString() == sIP), sIP);
         Assert.Equal("pt-BR", Funcoes.Culture_ptBR().Name);
         Assert.NotEqual("", oFuncoes.Dominio_Usuario());
     }
