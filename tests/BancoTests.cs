@@ -139,6 +139,9 @@ public class BancoTests
         Assert.Equal(600, oComando.CommandTimeout);
         oComando.CommandTimeout = 30;
         Assert.Equal(30, oComando.CommandTimeout);
+        oComando.CommandType = CommandType.StoredProcedure;
+        Assert.Equal(CommandType.StoredProcedure, oComando.CommandType);
+        oComando.CommandType = CommandType.Text;
         oComando.Prepare();
         Assert.Equal(2, oComando.ExecuteScalar(ref sMensagem));
 
@@ -224,6 +227,8 @@ public class BancoTests
         Assert.Single(oFaixa.Rows);
         Assert.Equal(2, oFaixa.Rows[0]["ID"]);
         Assert.Equal(typeof(int), oFaixa.Columns["ID"].DataType);
+        Assert.True(oLeitor.Read());
+        Assert.Equal(3, oLeitor.GetInteger("ID"));
         oLeitor.Close();
 
         oLeitor = new BeltaroCommand("SELECT ID FROM LEITURA WHERE ID > 99", oConexao, ref sMensagem).ExecuteReader(ref sMensagem);

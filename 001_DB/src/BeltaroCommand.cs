@@ -38,10 +38,9 @@ namespace DB {
       public CommandType CommandType
       {
           get { return tipo; }
-          // tipo is never assigned, so the getter returns the default CommandType value whatever
-          // was set here.
           set
           {
+              tipo = value;
               switch (connectiontype)
               {
                   case BeltaroConnection.DBType.SQLServer: ((System.Data.SqlClient.SqlCommand)cmd).CommandType = value; break;                

@@ -270,8 +270,7 @@ namespace DB {
 
       /// <summary>
       /// Skips start rows, then copies up to end rows. With start 2 and end 3, rows 3 to 5 are
-      /// copied. The counter check runs after Read, so the row after the last one copied is
-      /// consumed and lost.
+      /// copied.
       /// </summary>
       public DataTable GetDataTable(int start , int end)
       {
@@ -301,7 +300,7 @@ namespace DB {
                   }
                   dt.Rows.Add(dr);
               }
-              while (Read() && contador++ < end );
+              while (contador++ < end && Read());
           }
           return dt;
       }
