@@ -106,6 +106,9 @@ public class SocketTests
         oUm.oSocket.CloseConnection();
         Espera(() => oServidor.oDesconectados.Count == 1);
         Assert.Equal(0, oServidor.oDesconectados.Single());
+        // O fechamento local encerra a recepção sem OnError
+        Espera(() => oUm.oSocket.sFuncao == "OnClientDataReceived");
+        Assert.Empty(oUm.oErros);
         Assert.Equal(new List<string> { "Index=0 IP=", "Index=1 IP=127.0.0.1" }, oServidor.oSocket.Retorna_IPs_Conectados());
 
         oServidor.oSocket.CloseAllConnections();
@@ -120,7 +123,7 @@ public class SocketTests
     [Fact]
     public void Sem_Header_Cada_Pedaco_E_Uma_Mensagem()
     {
-        Servidor oServidor = new Servidor(IPRecv.fmtHeader.fmtNenhum, 0);
+        Servidor oServidor = new Servidor(IPRecv.fmtHeader.fmtNenhum, 2);
         Cliente oCliente = new Cliente(IPRecv.fmtHeader.fmtNenhum, 4);
         oCliente.Conecta(oServidor.iPorta);
         oCliente.Envia("pergunta");

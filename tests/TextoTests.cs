@@ -190,7 +190,7 @@ public class TextoTests
         Assert.Equal("HHmm", oFuncoes.TipoFormatado("HHMM"));
 
         DateTime dtInicio = new DateTime(2024, 1, 1, 8, 0, 0);
-        Assert.Equal("01 hora 02 minutos 03 segudos", oFuncoes.Tempo_Processamento(dtInicio, dtInicio.AddSeconds(3723)));
+        Assert.Equal("01 hora 02 minutos 03 segundos", oFuncoes.Tempo_Processamento(dtInicio, dtInicio.AddSeconds(3723)));
         Assert.Equal("", oFuncoes.Tempo_Processamento(dtInicio, dtInicio.AddMilliseconds(500)));
         Assert.True(oFuncoes.Tempo_Segundos(DateTime.Now.AddSeconds(-5)) >= 5);
         Assert.True(oFuncoes.Tempo_Minutos(DateTime.Now.AddMinutes(-3)) >= 3);
@@ -237,6 +237,8 @@ public class TextoTests
         iPosicao = 0;
         Assert.Equal("00012,34", oFuncoes.Busca_Double(ref iPosicao, "0001234", 7, 2));
         Assert.Equal("000", oFuncoes.Busca_Double(ref iPosicao, "0001234", 3, 2));
+        iPosicao = 0;
+        Assert.Equal("0012,345", oFuncoes.Busca_Double(ref iPosicao, "0012345", 7, 3));
 
         Assert.Equal(Funcoes.iMINIMO_THREAD + 1, oFuncoes.Seleciona_Numero_Thread(0));
         Assert.Equal(5001, oFuncoes.Seleciona_Numero_Thread(5000));
@@ -256,7 +258,8 @@ public class TextoTests
         Assert.Equal("BC", oFuncoes.strRight("ABC", 2));
         Assert.Equal("ABC", oFuncoes.strRight("ABC", 5));
         Assert.Equal("BC", oFuncoes.Right("ABC", 2));
-        Assert.Equal("", oFuncoes.Right("ABC", 3));
+        Assert.Equal("ABC", oFuncoes.Right("ABC", 3));
+        Assert.Equal("", oFuncoes.Right("ABC", 4));
         Assert.Equal("120", oFuncoes.strTrimChL("00120", '0'));
         Assert.True(oFuncoes.caracter_no_array("1,2,3", '2'));
         Assert.Equal(1, oFuncoes.caracter_no_array_Posicao("1,2,3", '2'));

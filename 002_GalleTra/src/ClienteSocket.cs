@@ -436,9 +436,9 @@ namespace GalleTra
 
                 HabilitarRecepcaoDados();
             }
-            catch (ObjectDisposedException ex)
+            catch (ObjectDisposedException)
             {
-                TratamentoDeErros("OnClientDataReceived", ex.Message, 0);
+                TratamentoDeErros("OnClientDataReceived", String.Empty, 0);
             }
             catch (SocketException ex)
             {

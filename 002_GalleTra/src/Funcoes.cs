@@ -938,7 +938,7 @@ namespace GalleTra
 
             string sRetorno = (dtTime.Hours > 0 ? dtTime.Hours.ToString().PadLeft(2, '0') + (dtTime.Hours == 1 ? " hora " : " horas ") : "");
             sRetorno += (dtTime.Minutes > 0 ? dtTime.Minutes.ToString().PadLeft(2, '0') + (dtTime.Minutes == 1 ? " minuto " : " minutos ") : "");
-            sRetorno += (dtTime.Seconds > 0 ? dtTime.Seconds.ToString().PadLeft(2, '0') + (dtTime.Seconds == 1 ? " segundo" : " segudos") : "");
+            sRetorno += (dtTime.Seconds > 0 ? dtTime.Seconds.ToString().PadLeft(2, '0') + (dtTime.Seconds == 1 ? " segundo" : " segundos") : "");
 
             return sRetorno;
         }
@@ -1124,9 +1124,9 @@ namespace GalleTra
 
             string sValorBuscado = sPesquisa.Substring(iPosicao_Inicial, iTamanho);
 
-            // The last two digits become the decimal part whatever iDecimais says, so "0001234"
-            // becomes "00012,34". A field shorter than two characters makes Substring throw.
-            sValorBuscado = sValorBuscado.Substring(0, sValorBuscado.Length - 2) + "," + sValorBuscado.Substring(sValorBuscado.Length - 2);
+            // The last iDecimais digits become the decimal part, so with 2 "0001234" becomes
+            // "00012,34". A field shorter than iDecimais characters makes Substring throw.
+            sValorBuscado = sValorBuscado.Substring(0, sValorBuscado.Length - iDecimais) + "," + sValorBuscado.Substring(sValorBuscado.Length - iDecimais);
 
             iPosicao_Inicial = iPosicao_Inicial + iTamanho;
 
@@ -2046,9 +2046,9 @@ namespace GalleTra
         }
         public string Right(string value, int length)
         {
-            // Unlike strRight, a length equal to or greater than the text returns an empty string,
-            // not the whole text.
-            return value.Length > length ? value.Substring(value.Length - length) : "";
+            // Unlike strRight, a length greater than the text returns an empty string, not the
+            // whole text.
+            return value.Length >= length ? value.Substring(value.Length - length) : "";
         }
 
         /// <summary>

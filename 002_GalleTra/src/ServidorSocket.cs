@@ -243,7 +243,7 @@ namespace GalleTra
             StruSoc.Soc = Soc;
             // Each client gets its own reassembler so partial frames from different clients never
             // mix.
-            StruSoc.iprecv = new IPRecv(TamanhoHeader, TipoHeader, TamanhoMaximoMensagem);
+            StruSoc.iprecv = new IPRecv(TipoHeader == IPRecv.fmtHeader.fmtNenhum ? 0 : TamanhoHeader, TipoHeader, TamanhoMaximoMensagem);
             int socketIndex;
             lock (oCriticalSection)
             {
