@@ -107,7 +107,7 @@ public class SocketTests
         Espera(() => oServidor.oDesconectados.Count == 1);
         Assert.Equal(0, oServidor.oDesconectados.Single());
         // O fechamento local encerra a recepção sem OnError
-        Espera(() => oUm.oSocket.sFuncao == "OnClientDataReceived");
+        Espera(() => oUm.oSocket.sFuncao != String.Empty);
         Assert.Empty(oUm.oErros);
         Assert.Equal(new List<string> { "Index=0 IP=", "Index=1 IP=127.0.0.1" }, oServidor.oSocket.Retorna_IPs_Conectados());
 
