@@ -109,6 +109,12 @@ public class BancoTests
         Assert.Equal("Tipo de Banco não configurado", sMensagem);
         Assert.Equal("Banco desconhecido", oSemTipo.Database);
 
+        ConexaoBD oOracle = Nova_ConexaoBD("127.0.0.1");
+        oOracle.TipoBancoDados = "Oracle";
+        oOracle.Open(ref sMensagem);
+        Assert.Equal(BeltaroConnection.DBType.Oracle, oOracle.ConnectionType);
+        Assert.StartsWith("Server=127.0.0.1;", oOracle.ConnectionString);
+
         ConexaoBD oFechada = Nova_ConexaoBD("127.0.0.1," + ServidorSql.Porta_Livre());
         oFechada.Open(ref sMensagem);
         Assert.NotEqual("", sMensagem);
@@ -295,10 +301,20 @@ public class BancoTests
         Assert.Equal(1, Executa(oConexao, "INSERT INTO TRANSACAO VALUES (2)"));
         oConexao.CommitTransaction(ref sMensagem);
         Assert.Equal("", sMensagem);
+
+        // Confirmar com um leitor aberto falha, e a transação segue aberta para ser confirmada
+        oConexao.BeginTransaction("T3", ref sMensagem);
+        Assert.Equal(1, Executa(oConexao, "INSERT INTO TRANSACAO VALUES (3)"));
+        BeltaroDataReader oLeitor = new BeltaroCommand("SELECT ID FROM TRANSACAO", oConexao, ref sMensagem).ExecuteReader(ref sMensagem);
+        oConexao.CommitTransaction(ref sMensagem);
+        Assert.Contains("open DataReader", sMensagem);
+        oLeitor.Close();
+        oConexao.CommitTransaction(ref sMensagem);
+        Assert.Equal("", sMensagem);
         oConexao.Close(ref sMensagem);
 
         BeltaroConnection oOutra = Abre();
-        Assert.Equal(2, new BeltaroCommand("SELECT MAX(ID) FROM TRANSACAO", oOutra, ref sMensagem).ExecuteScalar(ref sMensagem));
+        Assert.Equal(3, new BeltaroCommand("SELECT MAX(ID) FROM TRANSACAO", oOutra, ref sMensagem).ExecuteScalar(ref sMensagem));
 
         oOutra.CommitTransaction(ref sMensagem);
         Assert.NotEqual("", sMensagem);
@@ -336,8 +352,8 @@ public class BancoTests
 
         ConexaoBD oConexaoBD = new ConexaoBD("TESTE");
         oConexaoBD.TipoBancoDados = "SQLServer";
-        Assert.Equal("", oConexaoBD.Tabela_Temporaria(true));
-        Assert.Equal("#", oConexaoBD.Tabela_Temporaria(false));
+        Assert.Equal("#", oConexaoBD.Tabela_Temporaria(true));
+        Assert.Equal("", oConexaoBD.Tabela_Temporaria(false));
         Assert.Equal("", oConexaoBD.Tabela_Temporaria(false, "Oracle"));
         Assert.Equal(" datetime", oConexaoBD.Tipo_Campo_Data());
         Assert.True(oConexaoBD.Existe_Erro(-3));

@@ -94,8 +94,8 @@ namespace DB {
 
         /// <summary>
         /// Returns true only when a new SqlConnection was opened. An already-open connection
-        /// returns false with no message, and so does Oracle. mIsOpen is set true even on those
-        /// paths and on an unconfigured type.
+        /// returns false with no message, and so does Oracle. IsOpen is true after both SQL Server
+        /// paths; Oracle and an unconfigured type, which open nothing, leave it false.
         /// </summary>
         public Boolean Open(ref string sMensagem_Erro)
         {
@@ -124,7 +124,7 @@ namespace DB {
                         sMensagem_Erro = "Tipo de Banco não configurado";                         
                         break;
                 }
-                mIsOpen = true;
+                mIsOpen = (connectiontype == DBType.SQLServer);
             }
             catch (Exception oErro)
             {
@@ -178,8 +178,8 @@ namespace DB {
         }
 
         /// <summary>
-        /// trans is cleared in finally, so after a failed commit the transaction object is dropped
-        /// even though the message reports the failure.
+        /// trans is cleared only when the commit succeeds; after a failed commit the transaction is
+        /// kept, so it can still be committed or rolled back.
         /// </summary>
         public void CommitTransaction(ref string sMensagem_Erro) {
             sMensagem_Erro = "";
@@ -196,12 +196,13 @@ namespace DB {
             }
             finally
             {
-                trans = null;
+                if (sMensagem_Erro == "")
+                    trans = null;
             }
         }
 
         /// <summary>
-        /// trans is always cleared, as in CommitTransaction.
+        /// trans is always cleared, even when the rollback fails.
         /// </summary>
         public void RollbackTransaction(ref string sMensagem_Erro) {
             sMensagem_Erro = "";

@@ -15,14 +15,14 @@ namespace GalleTra
         public CommandBD(BeltaroConnection dirconn)
         {
             this.Cria_Command(string.Empty, dirconn);
-            iNumberOfInstances++;
+            System.Threading.Interlocked.Increment(ref iNumberOfInstances);
 
         }
 
         public CommandBD(string sql, BeltaroConnection dirconn)
         {
             this.Cria_Command(sql, dirconn);
-            iNumberOfInstances++;
+            System.Threading.Interlocked.Increment(ref iNumberOfInstances);
         }
 
         public void Dispose()
@@ -34,7 +34,7 @@ namespace GalleTra
         {
             if (disposed)
             {
-                iNumberOfInstances--;
+                System.Threading.Interlocked.Decrement(ref iNumberOfInstances);
                 GC.SuppressFinalize(this);
             }
             disposed = false;

@@ -112,7 +112,7 @@ namespace GalleTra
         {
             sNome = sNome_Conexao;
             connectionstring = String.Empty;
-            iNumberOfInstances++;
+            System.Threading.Interlocked.Increment(ref iNumberOfInstances);
         }
 
         #endregion
@@ -131,10 +131,11 @@ namespace GalleTra
             if (disposed) 
             {
                 string sMensagem = String.Empty;
-                if (this.IsOpen)
+                // Pelo finalizador a conexão não é fechada: ela pode já ter sido finalizada
+                if (disposing && this.IsOpen)
                     this.Close(ref sMensagem);
 
-                iNumberOfInstances--;
+                System.Threading.Interlocked.Decrement(ref iNumberOfInstances);
                 GC.SuppressFinalize(this);
             }
             disposed = false;
@@ -162,7 +163,7 @@ namespace GalleTra
                         case "SQLSERVER" :
                             this.connectiontype = BeltaroConnection.DBType.SQLServer ;
                             break;
-                        case "Oracle" :
+                        case "ORACLE" :
                             this.connectiontype = BeltaroConnection.DBType.Oracle ;
                             break;
                     }
@@ -293,7 +294,7 @@ namespace GalleTra
             switch (_sTipoBancoDados.ToUpper())
             {
                 case "SQLSERVER" :
-                    s = bInicio? String.Empty : "#" ;
+                    s = bInicio? "#" : String.Empty ;
                     break;            
             }
 

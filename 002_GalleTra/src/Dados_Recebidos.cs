@@ -4,7 +4,7 @@ namespace GalleTra
 {
     /// <summary>
     /// Keeps a static count of live instances: incremented in the constructor, decremented in
-    /// Dispose.
+    /// the first Dispose.
     /// </summary>
     public class Dados_Recebidos
     {
@@ -17,6 +17,7 @@ namespace GalleTra
         protected string sNome = String.Empty;
         protected string sLinha_Enviada = String.Empty;
         protected DateTime dtUltimaRecepcao = DateTime.Now;
+        private bool disposed = true;
 
         public string Nome
         {
@@ -37,19 +38,21 @@ namespace GalleTra
         public Dados_Recebidos(string _sNome)
         {
             sNome = _sNome;
-            // The counter is changed without locking, so concurrent creation or disposal can lose
-            // counts.
-            iNumberOfInstances ++;
+            System.Threading.Interlocked.Increment(ref iNumberOfInstances);
         }
 
         /// <summary>
-        /// Calling Dispose twice decrements the counter twice; the finalizer runs only if Dispose
-        /// was never called.
+        /// Only the first call decrements the counter; the finalizer runs only if Dispose was never
+        /// called.
         /// </summary>
         public void Dispose()
         {
-            iNumberOfInstances--;
-            GC.SuppressFinalize(this);
+            if (disposed)
+            {
+                System.Threading.Interlocked.Decrement(ref iNumberOfInstances);
+                GC.SuppressFinalize(this);
+            }
+            disposed = false;
         }
 
         ~Dados_Recebidos()
