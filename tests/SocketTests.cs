@@ -3,6 +3,8 @@ using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
 using System.Text;
 using System.Threading;
 using GalleTra;
@@ -115,6 +117,10 @@ public class SocketTests
         Espera(() => oServidor.oDesconectados.Count == 2);
         Assert.False(oServidor.oSocket.ConnectionConnected(1));
         Assert.Empty(oServidor.oErros);
+        // O fechamento pelo servidor chega ao cliente como desconexão
+        Espera(() => oDois.oDesconexoes.Count == 1);
+        Assert.Equal("0:OK", oDois.oDesconexoes.Single());
+        Assert.False(oDois.oSocket.Connected());
 
         oServidor.oSocket.StopListening();
         Assert.False(oServidor.oSocket.ListeningActive());
@@ -189,6 +195,11 @@ public class SocketTests
         oRecv.Insere(IPRecv.FormataHeaderTx(10, IPRecv.fmtHeader.fmtIntel, 2).Concat(oEncoding.GetBytes("0123456789")).ToArray());
         Assert.Equal("0123456789", oEncoding.GetString(oRecv.GetMensagemCompletaSemHeader()));
 
+        // O corpo do quadro grande que continua no pedaço seguinte também é descartado
+        oRecv.Insere(IPRecv.FormataHeaderTx(11, IPRecv.fmtHeader.fmtIntel, 2).Concat(oEncoding.GetBytes("yyyyy")).ToArray());
+        oRecv.Insere(oEncoding.GetBytes("yyyyyy").Concat(IPRecv.FormataHeaderTx(3, IPRecv.fmtHeader.fmtIntel, 2)).Concat(oEncoding.GetBytes("abc")).ToArray());
+        Assert.Equal("abc", oEncoding.GetString(oRecv.GetMensagemCompletaSemHeader()));
+
         // Quadro vazio não vira mensagem
         oRecv.Insere(new byte[] { 0, 0 });
         Assert.False(oRecv.TemMensagemCompleta());
@@ -218,6 +229,34 @@ public class SocketTests
         Assert.False(oServidor.oSocket.StartListening(oServidor.iPorta));
         oCliente.oSocket.CloseConnection();
         oServidor.oSocket.StopListening();
+
+        // Um OnConnected que falha não impede as próximas conexões
+        Servidor oFalha = new Servidor(IPRecv.fmtHeader.fmtIntel, 4);
+        oFalha.oSocket.OnConnected += (s, i) => { if (i == 0) throw new Exception("falha no OnConnected"); };
+        Cliente oPrimeiro = new Cliente(IPRecv.fmtHeader.fmtIntel, 4);
+        Cliente oSegundo = new Cliente(IPRecv.fmtHeader.fmtIntel, 4);
+        oPrimeiro.Conecta(oFalha.iPorta);
+        oSegundo.Conecta(oFalha.iPorta);
+        Espera(() => oFalha.oConectados.Count == 2);
+        Assert.Equal("falha no OnConnected", oFalha.oErros.Single());
+        oPrimeiro.oSocket.CloseConnection();
+        oSegundo.oSocket.CloseConnection();
+        oFalha.oSocket.StopListening();
+
+        // Com a fila do servidor cheia a conexão fica pendente: sem porta remota e sem desconexão
+        Socket oFila = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
+        oFila.Bind(new IPEndPoint(IPAddress.Loopback, 0));
+        oFila.Listen(0);
+        int iPortaFila = ((IPEndPoint)oFila.LocalEndPoint).Port;
+        TcpClient oNaFila = new TcpClient("127.0.0.1", iPortaFila);
+        Cliente oPendente = new Cliente(IPRecv.fmtHeader.fmtIntel, 4);
+        Assert.True(oPendente.oSocket.StartConnecting("127.0.0.1", iPortaFila));
+        int iPortaRemota = oPendente.oSocket.RemotePort();
+        Assert.Empty(oPendente.oDesconexoes);
+        Assert.True(oPendente.oSocket.Connecting() || iPortaRemota == iPortaFila);
+        oPendente.oSocket.StopConnecting();
+        oNaFila.Close();
+        oFila.Close();
     }
 
     // J9

@@ -91,12 +91,12 @@ namespace GalleTra
             // Existe algum erro a ser tratado ?
             var existeErro = (msgErro.Length > 0) && !conexaoInterrompida;
 
-            // Dropping the reassembly buffer discards any partial message; a new one is built on
-            // the next successful connect.
-            iprecv = null;
-
             if (conexaoInterrompida)
             {
+                // Dropping the reassembly buffer discards any partial message; a new one is built
+                // on the next successful connect. After an error on a live connection it is kept.
+                iprecv = null;
+
                 varConnected = false;
                 varConnecting = false;
 
@@ -168,7 +168,9 @@ namespace GalleTra
                     }
                 }
 
-                // A fresh socket is required because a closed socket cannot be reconnected.
+                // A fresh socket is required because a closed socket cannot be reconnected; the old
+                // one, never connected or already finished, is closed first.
+                mySocket.Close();
                 mySocket = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
                 mySocket.ReceiveBufferSize = 100 * 1024;
                 mySocket.SendBufferSize = 100 * 1024;
@@ -290,7 +292,8 @@ namespace GalleTra
 
         public int RemotePort()
         {
-            if (!varConnecting && !mySocket.Connected) return 0;
+            // While a connect is pending there is no remote end point yet.
+            if (!mySocket.Connected) return 0;
 
             try
             {
@@ -409,9 +412,14 @@ namespace GalleTra
             {
                 int iQtdRecebido = mySocket.EndReceive(asyn);
 
-                // Zero bytes means the peer closed; returning without re-posting ends the receive
-                // loop, and no disconnect event is raised here.
-                if (iQtdRecebido < 1) return;
+                // Zero bytes means the peer closed; closing first makes Connected false so
+                // TratamentoDeErros reports the disconnect, and the receive loop ends.
+                if (iQtdRecebido < 1)
+                {
+                    mySocket.Close();
+                    TratamentoDeErros("OnClientDataReceived", String.Empty, 0);
+                    return;
+                }
 
                 // With no OnDataReceived subscriber the received bytes are dropped and never fed
                 // to the reassembler.

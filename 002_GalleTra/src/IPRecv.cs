@@ -39,9 +39,12 @@ namespace GalleTra
         // Para saber o formato do Campo Header       
         public fmtHeader formatoHeader;
 
-        // Se o sistema receber um pacote de tamanho maior que o esperado, este pacote e
-        // os que estiverem por vir serao desconsiderados (devido a estouro de buffer).
+        // Se o sistema receber um pacote de tamanho maior que o esperado, o corpo deste
+        // pacote sera desconsiderado, tambem o que vier nos proximos (devido a estouro de buffer).
         private uint tamMaxMensagem;
+
+        // Bytes do corpo de um quadro maior que o máximo que ainda faltam descartar
+        private uint qtdBytesDescartar = 0;
 
         /// <summary>
         /// Used only to parse the ASCII header.
@@ -78,6 +81,7 @@ namespace GalleTra
         {
             TextoTotal.Clear();
             tabMensagens.Clear();
+            qtdBytesDescartar = 0;
         }
 
 
@@ -260,6 +264,12 @@ namespace GalleTra
             }
             else
             {
+                // Skips what is left of the body of an oversized frame
+                uint qtdDescartada = Math.Min(qtdBytesDescartar, qtdBytesDados);
+                qtdBytesDescartar -= qtdDescartada;
+                qtdBytesDados -= qtdDescartada;
+                index += qtdDescartada;
+
                 // Fills the header first, one byte at a time; if the chunk ends before the header
                 // is complete, the partial header waits in TextoTotal for the next call.
                 while (true)
@@ -280,8 +290,12 @@ namespace GalleTra
                 // Se tiver solicitando o tamanho maximo da mensagem (e Journalzao estiver muito Gordo)
                 if (tamMensagem > tamMaxMensagem)
                 {
-                    // Dados virão corretos no próximo pacote
+                    // O corpo é descartado, neste e nos próximos pacotes, e o resto segue adiante
                     TextoTotal.Clear();
+                    qtdBytesDescartar = tamMensagem;
+                    byte[] proximoTexto = new byte[qtdBytesDados];
+                    Array.Copy(Dados, index, proximoTexto, 0, qtdBytesDados);
+                    Insere(proximoTexto);
                 }
                 else
                 {

@@ -201,9 +201,11 @@ namespace GalleTra
                 {
                     return i;
                 }
-                if (Clientes[i] != null)
+                // Lido uma vez só: RemoveClient pode anular a posição em outra thread
+                object oCliente = Clientes[i];
+                if (oCliente != null)
                 {
-                    if (Soc == ((TABELA_CLIENTES)Clientes[i]).Soc)
+                    if (Soc == ((TABELA_CLIENTES)oCliente).Soc)
                     {
                         return i;
                     }
@@ -298,13 +300,13 @@ namespace GalleTra
             }
             catch (SocketException ex)
             {
-                // null is passed as the socket, so a socket exception here raises only OnError and
-                // the client is not removed.
-                TratamentoDeErros("HabilitarRecepcaoDados", null, ex.Message, ex.ErrorCode);
+                // With the socket passed, a connection that has dropped is reported as a
+                // disconnect and its slot is freed.
+                TratamentoDeErros("HabilitarRecepcaoDados", Soc, ex.Message, ex.ErrorCode);
             }
             catch (Exception ex)
             {
-                TratamentoDeErros("HabilitarRecepcaoDados", null, ex.Message, 0);
+                TratamentoDeErros("HabilitarRecepcaoDados", Soc, ex.Message, 0);
             }
         }
         /* Fim Métodos Privados */
@@ -682,10 +684,32 @@ namespace GalleTra
             catch (SocketException ex)
             {
                 TratamentoDeErros("OnClientConnect", Soc, ex.Message, ex.ErrorCode);
+                Aceita_Nova_Conexao();
             }
             catch (Exception ex)
             {
                 TratamentoDeErros("OnClientConnect", Soc, ex.Message, 0);
+                Aceita_Nova_Conexao();
+            }
+        }
+
+        /// <summary>
+        /// Depois de um erro com um cliente, segue aceitando conexões enquanto estiver em Listening.
+        /// </summary>
+        private void Aceita_Nova_Conexao()
+        {
+            try
+            {
+                if (varListening)
+                    mainSocket.BeginAccept(OnClientConnect, null);
+            }
+            catch (System.ObjectDisposedException)
+            {
+                // StopListening fechou o socket
+            }
+            catch (Exception ex)
+            {
+                TratamentoDeErros("OnClientConnect", null, ex.Message, 0);
             }
         }
 
