@@ -170,7 +170,7 @@ public class ArquivosTests : IDisposable
 
         Cria("__nota.txt__", "interrompido", DateTime.Now);
         Cria("nota.txt", "existente", DateTime.Now);
-        oArquivos.RenomeiaArquivosInterrompidos(sPasta, "*.txt");
+        oArquivos.RenomeiaArquivosInterrompidos(sPasta.TrimEnd(Path.DirectorySeparatorChar), "*.txt");
         Assert.Equal("interrompido", File.ReadAllText(sPasta + "nota_00000.txt"));
         Assert.False(File.Exists(sPasta + "__nota.txt__"));
 
@@ -203,11 +203,12 @@ public class ArquivosTests : IDisposable
 
         string sBinario = sPasta + "dados.bin";
         oArquivos.Grava_Arquivo_Binario(sBinario, new byte[] { 0, 1, 255 });
-        oArquivos.Grava_Arquivo_Binario(sBinario, new byte[] { 9 });
         Assert.Equal(new byte[] { 0, 1, 255 }, oArquivos.Arquivo_Binario(sBinario));
+        oArquivos.Grava_Arquivo_Binario(sBinario, new byte[] { 9 });
+        Assert.Equal(new byte[] { 9 }, oArquivos.Arquivo_Binario(sBinario));
         Assert.Null(oArquivos.Arquivo_Binario(sPasta + "nao_existe.bin"));
 
-        Assert.Equal(3, oFuncoes.Tamanho_Bytes_Arquivo(sBinario, ref sMensagem));
+        Assert.Equal(1, oFuncoes.Tamanho_Bytes_Arquivo(sBinario, ref sMensagem));
         Assert.Equal(-1, oFuncoes.Tamanho_Bytes_Arquivo(sPasta + "nao_existe.bin", ref sMensagem));
         Assert.NotEqual("", sMensagem);
         File.SetLastWriteTime(sBinario, new DateTime(2024, 5, 24, 13, 30, 15));
@@ -216,7 +217,7 @@ public class ArquivosTests : IDisposable
 
         Cria("REPROC_1.txt", "a b ID1 c\ncurta\nx y ID2", DateTime.Now);
         string sSelecionado = "";
-        Assert.Equal(new[] { "ID1", "ID2" }, oArquivos.RelacaoID_Reprocessar(ref sSelecionado, ref sMensagem, sPasta, "REPROC"));
+        Assert.Equal(new[] { "ID1", "ID2" }, oArquivos.RelacaoID_Reprocessar(ref sSelecionado, ref sMensagem, sPasta.TrimEnd(Path.DirectorySeparatorChar), "REPROC"));
         Assert.Equal(sPasta + "REPROC_1.txt", sSelecionado);
         Assert.Empty(oArquivos.RelacaoID_Reprocessar(ref sSelecionado, ref sMensagem, sPasta + "nao_existe", "REPROC"));
     }

@@ -27,7 +27,7 @@ namespace GalleTra
             bool result = !Compactar_Arquivos_Antigos(ref sMensagem, sDiretorio_Origem, dtData, "*.log");
                 if (!result)  result = !Compactar_Arquivos_Antigos(ref sMensagem, sDiretorio_Origem, dtData, "*.ini");
                 if (!result)  result = !Compactar_Arquivos_Antigos(ref sMensagem, sDiretorio_Origem, dtData, "*.xml");
-                if (!result) result = !Compactar_Arquivos_Antigos(ref sMensagem, sDiretorio_Origem + oFuncoes.IncludeTrailingPathDelimiter("logexparq"), dtData, "*.log");
+                if (!result) result = !Compactar_Arquivos_Antigos(ref sMensagem, oFuncoes.IncludeTrailingPathDelimiter(sDiretorio_Origem) + "logexparq", dtData, "*.log");
             return !result;
         }
 
@@ -132,7 +132,7 @@ namespace GalleTra
                 string sExtensaoOrigem = Path.GetExtension(sDiretorio_Origem + sNome_Arquivo);
                 string sNomeZip = sNome_Arquivo + sExtensao;
                 if (!bManter_Extensao)
-                    sNomeZip = sNome_Arquivo.Replace(sExtensaoOrigem, sExtensao);
+                    sNomeZip = Path.ChangeExtension(sNome_Arquivo, sExtensao);
 
                 //Remove ZIP anterior com mesmo nome, se existir
                 oFuncoes_Arquivos.Renomeia_Arquivos(sDiretorio_Origem + sNomeZip, true);

@@ -261,14 +261,15 @@ namespace GalleTra
         public void RenomeiaArquivosInterrompidos(string sDiretorio, string sPadrao, string sChar)
         {
             string sNovoArquivo;
+            sDiretorio = oFuncoes.IncludeTrailingPathDelimiter(sDiretorio);
 
             // Interrupted files are recognised by the marker on both sides of the pattern, e.g.
             // "__*.txt__" with the default marker.
             List<string> lstArquivos = Relacao_Arquivos(sDiretorio, sChar + sPadrao + sChar);
             for (int i = 0; i < lstArquivos.Count; i++)
             {
-                // Nome vai sem as duas underline...
-                sNovoArquivo = Pesquisa_Nome_Valido(sDiretorio + lstArquivos[i].ToString().Replace(sChar, string.Empty));
+                // Nome vai sem as marcas do começo e do fim
+                sNovoArquivo = Pesquisa_Nome_Valido(sDiretorio + lstArquivos[i].Substring(sChar.Length, lstArquivos[i].Length - 2 * sChar.Length));
 
                 // Renomeia Arquivo
                 RenameFile(sDiretorio + lstArquivos[i].ToString(), sNovoArquivo);
@@ -446,18 +447,18 @@ namespace GalleTra
         {
             try
             {
-                // create a file
-                FileStream oFileStream = new FileStream(sArquivo, FileMode.CreateNew, FileAccess.Write);
-                BinaryWriter oBinaryWriter = new BinaryWriter(oFileStream);
+                // create a file, replacing one that exists
+                using (FileStream oFileStream = new FileStream(sArquivo, FileMode.Create, FileAccess.Write))
+                using (BinaryWriter oBinaryWriter = new BinaryWriter(oFileStream))
+                {
+                    oBinaryWriter.Write(sConteudo);
 
-                oBinaryWriter.Write(sConteudo);
-
-                // Fecha arquivo binario
-                oBinaryWriter.Flush();
-                oBinaryWriter.Close();
-                oFileStream.Close();
-                oFileStream.Dispose();
-
+                    // Fecha arquivo binario
+                    oBinaryWriter.Flush();
+                    oBinaryWriter.Close();
+                    oFileStream.Close();
+                    oFileStream.Dispose();
+                }
             }
             catch
             {
@@ -505,16 +506,16 @@ namespace GalleTra
             try
             {
                 // create a reader with the file data
-                FileStream oFileStream = new FileStream(strNomeArquivo, FileMode.Open, FileAccess.Read);
-                BinaryReader oBinaryReader = new BinaryReader(oFileStream);
+                using (FileStream oFileStream = new FileStream(strNomeArquivo, FileMode.Open, FileAccess.Read))
+                using (BinaryReader oBinaryReader = new BinaryReader(oFileStream))
+                {
+                    bRetorno = oBinaryReader.ReadBytes((int)oFileStream.Length);
 
-                bRetorno = oBinaryReader.ReadBytes((int)oFileStream.Length);
-
-                // Fecha arquivo binario
-                oBinaryReader.Close();
-                oFileStream.Close();
-                oFileStream.Dispose();
-
+                    // Fecha arquivo binario
+                    oBinaryReader.Close();
+                    oFileStream.Close();
+                    oFileStream.Dispose();
+                }
             }
             catch
             {
@@ -537,13 +538,12 @@ namespace GalleTra
 
                 // Pesquisa os arquivos com o padrão informado
                 DirectoryInfo oDirectoryInfo = new DirectoryInfo(sDiretorio);
-                // Only files named "<sNomeArquivo>_*.txt" are read; sDiretorio must end with a
-                // separator for sArquivo_Selecionado to be a valid path.
+                // Only files named "<sNomeArquivo>_*.txt" are read.
                 System.IO.FileInfo[] info = oDirectoryInfo.GetFiles(sNomeArquivo + "_*.txt");
                 for (int i = 0; i < info.Length; i++)
                 {
                     // Lista o arquivo
-                    sArquivo_Selecionado = sDiretorio + info[i].Name;
+                    sArquivo_Selecionado = oFuncoes.IncludeTrailingPathDelimiter(sDiretorio) + info[i].Name;
 
                     using (StreamReader reader = info[i].OpenText())
                     {

@@ -118,6 +118,9 @@ namespace GalleTra
                         GC.SuppressFinalize(writer);
                         writer = null;
 
+                        // A sequencia geral avança a cada gravação
+                        iSequencia_Geral += 1;
+
                         // Sai da estrutura do loop
                         break;
 
@@ -207,7 +210,7 @@ namespace GalleTra
             // Tenta fechar os arquivos novamente... evitar lock (nao bloqueante não acontece o lock e os arquivos não são abertos em sequencia!)
             try
             {
-                if (writer != null)
+                if (writerErro != null)
                 {
                     writerErro.Flush();
                     writerErro.Close();
