@@ -42,6 +42,11 @@ public class TextoTests
         // Zeros à esquerda são completados antes do cálculo
         Assert.Equal("000.000.191-00", oCpf_Cnpj.FormataCPF("19100"));
         Assert.True(oCpf_Cnpj.CpfValidate("19100"));
+        // Vazio não vira um documento de zeros, e dígitos a mais não são ignorados
+        Assert.False(oCpf_Cnpj.CpfCnpjValidate(" "));
+        Assert.Equal("", oCpf_Cnpj.Formata_CNPJCPF(""));
+        Assert.False(oCpf_Cnpj.CnpjValidate("112223330001819"));
+        Assert.Equal("112223330001819", oCpf_Cnpj.Formata_CNPJCPF("112223330001819"));
     }
 
     // J14
@@ -112,6 +117,13 @@ public class TextoTests
         Assert.Equal("CLIENTE", sTabela);
         Assert.Equal(new[] { "NOME", "IDADE", "WHERE", "ID" }, aCampos);
         Assert.Equal(new[] { "'Ana'", "30", "", "1" }, aValores);
+
+        // A vírgula dentro dos parênteses de uma função não separa campos
+        aCampos = null;
+        aValores = null;
+        Assert.True(Funcoes_Formulario.Analise_SQL("UPDATE NOTA SET NATUREZA=EXPAND(NATUREZA,'1','SAF'),TAMANHO=2 WHERE ID=1", ref aCampos, ref aValores, ref sTabela, ref sMensagem));
+        Assert.Equal(new[] { "NATUREZA", "TAMANHO", "WHERE", "ID" }, aCampos);
+        Assert.Equal(new[] { "EXPAND(NATUREZA,'1','SAF')", "2", "", "1" }, aValores);
 
         Assert.False(Funcoes_Formulario.Analise_SQL("SELECT * FROM CLIENTE", ref aCampos, ref aValores, ref sTabela, ref sMensagem));
         Assert.Equal("SQL não é um Insert ou Update válido", sMensagem);
@@ -273,7 +285,7 @@ public class TextoTests
         Assert.Equal("x;a;b", oFuncoes.Converte_ArrayToString(oLista));
 
         int iNumero = oFuncoes.RandomNumber(1, 3);
-        Assert.InRange(iNumero, 1, 2);
+        Assert.InRange(iNumero, 1, 3);
         Assert.Matches("^[0-9]{6}$", oFuncoes.RandomString(6, Funcoes.iNUMERICO));
         Assert.Matches("^[A-Z]{6}$", oFuncoes.RandomString(6, Funcoes.iALFABETICO));
     }

@@ -80,6 +80,10 @@ namespace GalleTra
         {
             string cpf = funcoes.Somente_Numeros(strCpf).PadLeft(11, '0');
 
+            // Só zeros, como num campo vazio, ou dígitos a mais não formam um CPF
+            if (cpf.Trim('0') == String.Empty || cpf.Length > 11)
+                return false;
+
             int soma = 0;
             int resto = 0;
             int count;
@@ -120,6 +124,10 @@ namespace GalleTra
         public bool CnpjValidate(string strCnpj)
         {
             string cnpj = funcoes.Somente_Numeros(strCnpj).PadLeft(14, '0');
+
+            // Só zeros, como num campo vazio, ou dígitos a mais não formam um CNPJ
+            if (cnpj.Trim('0') == String.Empty || cnpj.Length > 14)
+                return false;
 
             int soma = 0;
             int resto = 0;

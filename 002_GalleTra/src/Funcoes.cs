@@ -1042,12 +1042,12 @@ namespace GalleTra
         /// <returns></returns>
         public int RandomNumber(int min, int max)
         {
-            // Random.Next treats max as exclusive, so the result is from min to max - 1; the sleep
+            // Random.Next treats its upper bound as exclusive, so max + 1 is passed; the sleep
             // spaces out the time-based seeds when calls come close together.
             Random random = new Random();
             Thread.Sleep(10);
 
-            return random.Next(min, max);
+            return random.Next(min, max + 1);
         }
 
         /// <summary>
@@ -1066,15 +1066,14 @@ namespace GalleTra
             {
                 Thread.Sleep(2);
 
-                // Because the upper bound passed to Next is exclusive and Length - 1 is given, the
-                // last letter Z, the digit 9 and the last character of the mixed set are never
-                // picked.
+                // The upper bound passed to Next is exclusive, so Length is given and every
+                // character can be picked.
                 if (iTipo == iALFABETICO)
-                    builder.Append(Funcoes.sLetras.Substring((random.Next(0, Funcoes.sLetras.Length - 1)), 1));
+                    builder.Append(Funcoes.sLetras.Substring((random.Next(0, Funcoes.sLetras.Length)), 1));
                 else if (iTipo == iNUMERICO)
-                    builder.Append(Funcoes.sNumeros.Substring((random.Next(0, Funcoes.sNumeros.Length - 1)), 1));
+                    builder.Append(Funcoes.sNumeros.Substring((random.Next(0, Funcoes.sNumeros.Length)), 1));
                 else
-                    builder.Append("ABCDEFGHIJKLMNOPQRSTUVWXYZ0123456789".Substring((random.Next(0, "ABCDEFGHIJKLMNOPQRSTUVWXYZ0123456789".Length - 1)), 1));
+                    builder.Append("ABCDEFGHIJKLMNOPQRSTUVWXYZ0123456789".Substring((random.Next(0, "ABCDEFGHIJKLMNOPQRSTUVWXYZ0123456789".Length)), 1));
             }
 
             Thread.Sleep(10);

@@ -239,7 +239,17 @@ namespace GalleTra
                         }
                         else
                         {
-                            iPos = sLinhaSQL.IndexOf(',');
+                            // Fora de aspas, só a vírgula fora dos parênteses separa os campos
+                            int iNivel = 0;
+                            for (iPos = 0; iPos < sLinhaSQL.Length && !(sLinhaSQL[iPos] == ',' && iNivel == 0); iPos++)
+                            {
+                                if (sLinhaSQL[iPos] == '(')
+                                    iNivel++;
+                                else if (sLinhaSQL[iPos] == ')')
+                                    iNivel--;
+                            }
+                            if (iPos == sLinhaSQL.Length)
+                                iPos = -1;
                         }
 
                         // The last assignment ends at " WHERE" instead of a comma.
@@ -316,7 +326,10 @@ namespace GalleTra
                     if (ctl.GetType() == typeof(NumericUpDown))
                     {
                         if (!hshNao_Limpar.Contains(((ctl as NumericUpDown).Name)))
+                        {
+                            ((NumericUpDown)ctl).Value = ((NumericUpDown)ctl).Minimum;
                             ((NumericUpDown)ctl).Text = string.Empty;
+                        }
                     }
 
                     if (ctl.GetType() == typeof(ComboBox))
@@ -431,8 +444,12 @@ namespace GalleTra
                 {
                     ret += " Address: " + oPingReply.Address.ToString();
                     ret += " RoundTrip time: " + oPingReply.RoundtripTime;
-                    ret += " Time to live: " + oPingReply.Options.Ttl;
-                    ret += " Don't fragment: " + oPingReply.Options.DontFragment;
+                    // Sem opções na resposta, como no IPv6
+                    if (oPingReply.Options != null)
+                    {
+                        ret += " Time to live: " + oPingReply.Options.Ttl;
+                        ret += " Don't fragment: " + oPingReply.Options.DontFragment;
+                    }
                     ret += " Buffer size: " + oPingReply.Buffer.Length;
                 }
 
