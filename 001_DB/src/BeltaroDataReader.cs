@@ -307,16 +307,16 @@ namespace DB {
 
       public string[] GetRowValues()
       {
-            string[] srtvalues = new string[FieldCount];
+            string[] strvalues = new string[FieldCount];
 
-            for (int i = 0; i < srtvalues.Length; i++)
+            for (int i = 0; i < strvalues.Length; i++)
             {
                 switch (connectiontype) {
-                    case BeltaroConnection.DBType.SQLServer: srtvalues[i] = ((System.Data.SqlClient.SqlDataReader)dr)[i].ToString();break;
+                    case BeltaroConnection.DBType.SQLServer: strvalues[i] = ((System.Data.SqlClient.SqlDataReader)dr)[i].ToString();break;
                     
                 }
             }
-            return srtvalues;
+            return strvalues;
       }
 
 

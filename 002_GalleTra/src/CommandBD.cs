@@ -8,7 +8,7 @@ namespace GalleTra
         protected static int iNumberOfInstances = 0;
         
 
-        private bool disposed = true;
+        private bool bAtivo = true;
 
         public static int NumberOfInstances { get { return iNumberOfInstances; } }
         
@@ -32,12 +32,12 @@ namespace GalleTra
 
         private void Dispose(bool disposing) 
         {
-            if (disposed)
+            if (bAtivo)
             {
                 System.Threading.Interlocked.Decrement(ref iNumberOfInstances);
                 GC.SuppressFinalize(this);
             }
-            disposed = false;
+            bAtivo = false;
         }
 
         ~CommandBD()

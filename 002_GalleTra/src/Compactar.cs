@@ -24,11 +24,11 @@ namespace GalleTra
         /// <returns></returns>
         public bool Compactar_Arquivos_Antigos(ref string sMensagem, String sDiretorio_Origem, DateTime dtData)
         {
-            bool result = !Compactar_Arquivos_Antigos(ref sMensagem, sDiretorio_Origem, dtData, "*.log");
-                if (!result)  result = !Compactar_Arquivos_Antigos(ref sMensagem, sDiretorio_Origem, dtData, "*.ini");
-                if (!result)  result = !Compactar_Arquivos_Antigos(ref sMensagem, sDiretorio_Origem, dtData, "*.xml");
-                if (!result) result = !Compactar_Arquivos_Antigos(ref sMensagem, oFuncoes.IncludeTrailingPathDelimiter(sDiretorio_Origem) + "logexparq", dtData, "*.log");
-            return !result;
+            bool bErro = !Compactar_Arquivos_Antigos(ref sMensagem, sDiretorio_Origem, dtData, "*.log");
+                if (!bErro)  bErro = !Compactar_Arquivos_Antigos(ref sMensagem, sDiretorio_Origem, dtData, "*.ini");
+                if (!bErro)  bErro = !Compactar_Arquivos_Antigos(ref sMensagem, sDiretorio_Origem, dtData, "*.xml");
+                if (!bErro) bErro = !Compactar_Arquivos_Antigos(ref sMensagem, oFuncoes.IncludeTrailingPathDelimiter(sDiretorio_Origem) + "logexparq", dtData, "*.log");
+            return !bErro;
         }
 
         /// <summary>
@@ -50,7 +50,7 @@ namespace GalleTra
             sDiretorio_Origem = oFuncoes.IncludeTrailingPathDelimiter(sDiretorio_Origem);
             List<String> oArquivos = null;
             bool result = false;
-            bool result2 = false;
+            bool bErro = false;
 
 
             sMensagem = String.Empty;
@@ -62,10 +62,10 @@ namespace GalleTra
                 {
                     if  (File.GetLastWriteTime(sDiretorio_Origem + oArquivos[i]).Date <= dtData)
                     {
-                        result2 = !Compactar_Arquivo(ref sMensagem, sDiretorio_Origem, oArquivos[i], ".zip", string.Empty, bApagar_Origem, bManter_Extensao);
+                        bErro = !Compactar_Arquivo(ref sMensagem, sDiretorio_Origem, oArquivos[i], ".zip", string.Empty, bApagar_Origem, bManter_Extensao);
                         sMensagem += " Diretório Atual=" + sDiretorio_Origem + " Arquivo=" + oArquivos[i];
                         
-                        if (result2)
+                        if (bErro)
                         {
                             break;
                         }

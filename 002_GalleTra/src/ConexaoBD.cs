@@ -119,7 +119,7 @@ namespace GalleTra
 
         #region Destrutores
 
-        private bool disposed = true;
+        private bool bAtivo = true;
 
         public void Dispose()
         {
@@ -128,7 +128,7 @@ namespace GalleTra
 
         private void Dispose(bool disposing)
         {
-            if (disposed) 
+            if (bAtivo) 
             {
                 string sMensagem = String.Empty;
                 // Pelo finalizador a conexão não é fechada: ela pode já ter sido finalizada
@@ -138,7 +138,7 @@ namespace GalleTra
                 System.Threading.Interlocked.Decrement(ref iNumberOfInstances);
                 GC.SuppressFinalize(this);
             }
-            disposed = false;
+            bAtivo = false;
         }
 
         ~ConexaoBD()

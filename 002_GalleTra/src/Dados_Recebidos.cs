@@ -17,7 +17,7 @@ namespace GalleTra
         protected string sNome = String.Empty;
         protected string sLinha_Enviada = String.Empty;
         protected DateTime dtUltimaRecepcao = DateTime.Now;
-        private bool disposed = true;
+        private bool bAtivo = true;
 
         public string Nome
         {
@@ -47,12 +47,12 @@ namespace GalleTra
         /// </summary>
         public void Dispose()
         {
-            if (disposed)
+            if (bAtivo)
             {
                 System.Threading.Interlocked.Decrement(ref iNumberOfInstances);
                 GC.SuppressFinalize(this);
             }
-            disposed = false;
+            bAtivo = false;
         }
 
         ~Dados_Recebidos()

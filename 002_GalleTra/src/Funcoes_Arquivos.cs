@@ -12,19 +12,19 @@ namespace GalleTra
         //Retorna lista de sub diretorios
         public List<string> Relacao_Diretorios(string sDiretorio)
         {
-            List<string> oListaArquivos = new List<string>();
+            List<string> oListaDiretorios = new List<string>();
 
             // Se diretório não existe retorna lista de diretorios vazia
             if (!Directory.Exists(sDiretorio))
-                return oListaArquivos;
+                return oListaDiretorios;
 
             string[] aDiretorios = System.IO.Directory.GetDirectories(sDiretorio);
 
             //Adiciona Diretorios ao retorno
-            foreach (string sDiretorio2 in aDiretorios)
-                oListaArquivos.Add(sDiretorio2);
+            foreach (string sSubDiretorio in aDiretorios)
+                oListaDiretorios.Add(sSubDiretorio);
 
-            return oListaArquivos;
+            return oListaDiretorios;
 
         } // Fim Relacao_Diretorios
 
@@ -64,7 +64,7 @@ namespace GalleTra
         {
             string sExtensao, strModifiedDate;
             List<string> oListaArquivos = new List<string>();
-            List<string> oListaArquivos2;
+            List<string> oListaSemData;
             System.IO.FileInfo[] info;
 
             // Se diretório não existe retorna lista vazia
@@ -128,16 +128,16 @@ namespace GalleTra
                 if (iClassificacao == Funcoes.iCLASSIFICACAO_DATA)
                 {
                     // Retira o campo de data/hora
-                    oListaArquivos2 = new List<string>();
+                    oListaSemData = new List<string>();
                     for (int j = 0; j < oListaArquivos.Count; j++)
                     {
                         // Drops exactly the 17-character stamp added above; this only holds when
                         // the list was built with iCLASSIFICACAO_DATA, which the enclosing check
                         // ensures.
-                        oListaArquivos2.Add(oListaArquivos[j].Substring(17));
+                        oListaSemData.Add(oListaArquivos[j].Substring(17));
                     }
                     // Retorna o Array com a ordenação efetuada
-                    return oListaArquivos2;
+                    return oListaSemData;
                 }
             }
 
@@ -239,17 +239,17 @@ namespace GalleTra
             string sNomeTmp = sArquivo.Substring(0, sArquivo.Length - sextensao.Length);
 
             // Processa novo nome do Arquivo, onde será 
-            string sNomeTmp2 = sNomeTmp + sextensao;
-            while (File.Exists(sNomeTmp2))
+            string sNomeValido = sNomeTmp + sextensao;
+            while (File.Exists(sNomeValido))
             {
                 // With bExtensao_Final the number goes before the extension ("a_00000.xml");
                 // otherwise after it ("a_.xml.00000"). Only the sequence changes between tries, so
                 // the loop stops at the first free name.
-                sNomeTmp2 = sNomeTmp + "_" + (bExtensao_Final ? iSequencia.ToString().PadLeft(5, '0') : "") + sextensao + (bExtensao_Final ? "" : "." + iSequencia.ToString().PadLeft(5, '0'));
+                sNomeValido = sNomeTmp + "_" + (bExtensao_Final ? iSequencia.ToString().PadLeft(5, '0') : "") + sextensao + (bExtensao_Final ? "" : "." + iSequencia.ToString().PadLeft(5, '0'));
                 iSequencia++;
             }
 
-            return sNomeTmp2;
+            return sNomeValido;
         }
 
         public void RenomeiaArquivosInterrompidos(string sDiretorio, string sPadrao)

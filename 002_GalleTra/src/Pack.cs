@@ -9,15 +9,15 @@ namespace GalleTra
     {
         public static byte[] pack(string entrada)
         {
-            Int32 val;            // val
-            Int32 i, ch, num;     // i, ch, num, output count
+            Int32 val;
+            Int32 i, ch, qtdSaida;
             string buf = entrada;
 
             // Odd-length input is padded with a trailing '0', so "ABC" becomes "ABC0" and yields
             // bytes 0xAB 0xC0.
             if ((buf.Length % 2) == 1) { buf = buf + "0"; }
             i = 0;
-            num = 0;
+            qtdSaida = 0;
 
             byte[] output = new byte[buf.Length / 2];
 
@@ -34,8 +34,8 @@ namespace GalleTra
                 if (ch >= 'a' && ch <= 'f') ch = ch - 7;
                 if (ch >= 'A' && ch <= 'F') ch = ch - 7;
                 val += (byte)(ch & 15);
-                output[num] = (byte)val;
-                num++;
+                output[qtdSaida] = (byte)val;
+                qtdSaida++;
                 i += 2;
             }
             return output;

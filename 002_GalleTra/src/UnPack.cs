@@ -9,9 +9,8 @@ namespace GalleTra
     {
         public static string unpack(byte[] buf)
         {
-            byte[] clear_output1 = buf;
-            byte[] clear_output = new byte[(clear_output1.Length) * 2];
-            unpack2(clear_output1, buf.Length, ref clear_output);
+            byte[] clear_output = new byte[buf.Length * 2];
+            unpack2(buf, buf.Length, ref clear_output);
             // Example: bytes 0x0A 0xFF become the text "0AFF".
             return System.Text.Encoding.Default.GetString(clear_output);
         }
@@ -21,9 +20,8 @@ namespace GalleTra
         /// </summary>
         public static void unpack(ref byte[] buf, int tam_buf)
         {
-            byte[] clear_output1 = buf;
-            byte[] clear_output = new byte[(clear_output1.Length) * 2];
-            unpack2(clear_output1, clear_output1.Length, ref clear_output);
+            byte[] clear_output = new byte[buf.Length * 2];
+            unpack2(buf, buf.Length, ref clear_output);
             buf = clear_output;
         }
 
