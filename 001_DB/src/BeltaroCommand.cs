@@ -98,7 +98,7 @@ namespace DB {
           }
           catch (Exception oErro)
           {
-              sMensagem_Erro = oErro.Message.ToString();
+              sMensagem_Erro = oErro.Message;
           }
       }
 
@@ -128,7 +128,7 @@ namespace DB {
           }
           catch (Exception oErro)
           {
-              sMensagem_Erro = oErro.Message.ToString();
+              sMensagem_Erro = oErro.Message;
           }
       }
 
@@ -153,7 +153,7 @@ namespace DB {
           }
           catch (Exception oErro)
           {
-              sMensagem_Erro = oErro.Message.ToString();
+              sMensagem_Erro = oErro.Message;
               return -3;
           }
       }
@@ -178,7 +178,7 @@ namespace DB {
           }
           catch (Exception oErro)
           {
-              sMensagem_Erro = oErro.Message.ToString();
+              sMensagem_Erro = oErro.Message;
               return null;
           }
       }
@@ -203,7 +203,7 @@ namespace DB {
           }
           catch (Exception oErro)
           {
-              sMensagem_Erro = oErro.Message.ToString();
+              sMensagem_Erro = oErro.Message;
               return null;
           }
       }
@@ -226,7 +226,7 @@ namespace DB {
           }
           catch (Exception oErro)
           {
-              sMensagem_Erro = oErro.Message.ToString();
+              sMensagem_Erro = oErro.Message;
               return null;
           }            
       }

@@ -297,9 +297,7 @@ namespace GalleTra
 
             try
             {
-                int val = ((IPEndPoint)mySocket.RemoteEndPoint).Port;
-
-                return val;
+                return ((IPEndPoint)mySocket.RemoteEndPoint).Port;
             }
             catch (ObjectDisposedException)
             {
@@ -323,9 +321,7 @@ namespace GalleTra
 
             try
             {
-                string val = ((IPEndPoint)mySocket.RemoteEndPoint).Address.ToString();
-
-                return val;
+                return ((IPEndPoint)mySocket.RemoteEndPoint).Address.ToString();
             }
             catch (ObjectDisposedException)
             {

@@ -332,7 +332,7 @@ namespace GalleTra
 						compactado.ParallelDeflateThreshold = -1;
 						foreach(KeyValuePair<string, string> keyValp in xmls)
 						{
-							compactado.AddEntry(keyValp.Key.ToString(), Encoding.UTF8.GetBytes(keyValp.Value));
+							compactado.AddEntry(keyValp.Key, Encoding.UTF8.GetBytes(keyValp.Value));
 						}
 
 						MemoryStream ms = new MemoryStream();

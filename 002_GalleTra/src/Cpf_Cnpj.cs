@@ -91,7 +91,7 @@ namespace GalleTra
             try
             {
 
-                for (count = 1; count < (10); count++)
+                for (count = 1; count < 10; count++)
                 {
                     soma = soma + ((Convert.ToInt16(cpf[9 - count].ToString())) * (count + 1));
                 }

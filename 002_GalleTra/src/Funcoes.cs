@@ -210,7 +210,7 @@ namespace GalleTra
                 if (sValor == null || sValor == string.Empty)
                     return iDefault;              
 
-                if (System.Text.RegularExpressions.Regex.IsMatch(sValor.ToString(), "^\\d+$"))
+                if (System.Text.RegularExpressions.Regex.IsMatch(sValor, "^\\d+$"))
                     return Convert.ToInt32(sValor);
 
                 return iDefault;                
@@ -522,8 +522,7 @@ namespace GalleTra
 
         public string IntToHex(int intValor)
         {
-            string hex = string.Format("{0:x2}", intValor);
-            return hex;
+            return string.Format("{0:x2}", intValor);
         }
 
         /// <summary>
@@ -968,10 +967,10 @@ namespace GalleTra
                 AssemblyName oname = o_assembly.GetName();
                 Version _Version = oname.Version;
 
-                _V1 = System.Convert.ToInt32(_Version.Major);
-                _V2 = System.Convert.ToInt32(_Version.Minor);
-                _V3 = System.Convert.ToInt32(_Version.Build);
-                _V4 = System.Convert.ToInt32(_Version.Revision);
+                _V1 = _Version.Major;
+                _V2 = _Version.Minor;
+                _V3 = _Version.Build;
+                _V4 = _Version.Revision;
 
                 sRetorno = _V1 + "." + _V2 + "." + _V3 + "." + _V4;
             }
@@ -1073,7 +1072,7 @@ namespace GalleTra
                 else if (iTipo == iNUMERICO)
                     builder.Append(Funcoes.sNumeros.Substring((random.Next(0, Funcoes.sNumeros.Length)), 1));
                 else
-                    builder.Append("ABCDEFGHIJKLMNOPQRSTUVWXYZ0123456789".Substring((random.Next(0, "ABCDEFGHIJKLMNOPQRSTUVWXYZ0123456789".Length)), 1));
+                    builder.Append((Funcoes.sLetras + Funcoes.sNumeros).Substring((random.Next(0, (Funcoes.sLetras + Funcoes.sNumeros).Length)), 1));
             }
 
             Thread.Sleep(10);
@@ -1617,7 +1616,7 @@ namespace GalleTra
         {
             try
             {
-                return System.Net.Dns.GetHostName().ToString();
+                return System.Net.Dns.GetHostName();
             }
             catch
             {
@@ -1654,7 +1653,7 @@ namespace GalleTra
         {
             try
             {
-                return System.Security.Principal.WindowsIdentity.GetCurrent().Name.ToString();
+                return System.Security.Principal.WindowsIdentity.GetCurrent().Name;
             }
             catch
             {
@@ -1922,14 +1921,14 @@ namespace GalleTra
                     // child with controls is searched depth-first and the first match wins.
                     if (item.GetType() == typeof(Label))
                     {
-                        if (((Label)item as Label).Name == sNome)
-                            return ((Label)item);
+                        if (item.Name == sNome)
+                            return item;
                     }
 
                     if (item.GetType() == typeof(TabPage))
                     {
-                        if (((TabPage)item as TabPage).Name == sNome)
-                            return (TabPage)item;
+                        if (item.Name == sNome)
+                            return item;
                     }
 
                     if (item.Controls.Count > 0)
@@ -1968,7 +1967,7 @@ namespace GalleTra
                 {
                     if (item.GetType() == typeof(Label))
                     {
-                        if (((Label)item as Label).Name == sNome)
+                        if (item.Name == sNome)
                         {
                             SetControlPropertyValue(item, "Text", sNovo_Conteudo);
                             SetControlPropertyValue(item, "Visible", bVisible);
@@ -2115,7 +2114,7 @@ namespace GalleTra
             }
 
             // An empty or discarded body falls back to the WebException message.
-            return (sRetorno.IsNullOrEmpty() ? webException.Message.ToString() : sRetorno);
+            return (sRetorno.IsNullOrEmpty() ? webException.Message : sRetorno);
         }
         #endregion Diversos
     }

@@ -180,7 +180,7 @@ namespace GalleTra
                         // contents.
                         if (Directory.GetLastWriteTime(lstOldArquivos[i]) < dtData)
                         {
-                            Directory.Delete(lstOldArquivos[i].ToString(), true); // True para apagar diretorio com os sub-diretorios dentro 
+                            Directory.Delete(lstOldArquivos[i], true); // True para apagar diretorio com os sub-diretorios dentro 
                             iRetorno++; // Incrementa Retorno
                         }
                     }
@@ -272,7 +272,7 @@ namespace GalleTra
                 sNovoArquivo = Pesquisa_Nome_Valido(sDiretorio + lstArquivos[i].Substring(sChar.Length, lstArquivos[i].Length - 2 * sChar.Length));
 
                 // Renomeia Arquivo
-                RenameFile(sDiretorio + lstArquivos[i].ToString(), sNovoArquivo);
+                RenameFile(sDiretorio + lstArquivos[i], sNovoArquivo);
             }
 
             if (lstArquivos != null)

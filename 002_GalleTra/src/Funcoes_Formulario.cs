@@ -320,12 +320,12 @@ namespace GalleTra
                     // Exact type checks, so subclasses of these controls are left untouched.
                     if (ctl.GetType() == typeof(TextBox))
                     {
-                        if (!hshNao_Limpar.Contains(((ctl as TextBox).Name)))
+                        if (!hshNao_Limpar.Contains(ctl.Name))
                             ((TextBox)ctl).Text = string.Empty;
                     }
                     if (ctl.GetType() == typeof(NumericUpDown))
                     {
-                        if (!hshNao_Limpar.Contains(((ctl as NumericUpDown).Name)))
+                        if (!hshNao_Limpar.Contains(ctl.Name))
                         {
                             ((NumericUpDown)ctl).Value = ((NumericUpDown)ctl).Minimum;
                             ((NumericUpDown)ctl).Text = string.Empty;
@@ -334,18 +334,18 @@ namespace GalleTra
 
                     if (ctl.GetType() == typeof(ComboBox))
                     {
-                        if (!hshNao_Limpar.Contains(((ctl as ComboBox).Name)))
+                        if (!hshNao_Limpar.Contains(ctl.Name))
                             ((ComboBox)ctl).SelectedIndex = -1;
                     }
 
                     if (ctl.GetType() == typeof(CheckBox))
                     {
-                        if (!hshNao_Limpar.Contains(((ctl as CheckBox).Name)))
+                        if (!hshNao_Limpar.Contains(ctl.Name))
                             ((CheckBox)ctl).Checked = false;
                     }
                     if (ctl.GetType() == typeof(DateTimePicker))
                     {
-                        if (!hshNao_Limpar.Contains(((ctl as DateTimePicker).Name)))
+                        if (!hshNao_Limpar.Contains(ctl.Name))
                             ((DateTimePicker)ctl).Text = string.Empty;
                     }
 
@@ -395,17 +395,17 @@ namespace GalleTra
                     {
                         if (Container.Controls[i].GetType() == typeof(Button))
                         {
-                            if (iTabIndex == (Container.Controls[i] as Button).TabIndex)
+                            if (iTabIndex == Container.Controls[i].TabIndex)
                             {
                                 iTabIndex += 1;
                                 bOk_Posiciona = true;
                                 // Hidden buttons still use up their TabIndex but take no space.
-                                if ((Container.Controls[i] as Button).Visible)
+                                if (Container.Controls[i].Visible)
                                 {
-                                    (Container.Controls[i] as Button).Left = iEixoX;
+                                    Container.Controls[i].Left = iEixoX;
 
                                     // Each button overlaps the previous one by one pixel.
-                                    iEixoX += (Container.Controls[i] as Button).Width - 1; //-1 pois posiciona melhor no form
+                                    iEixoX += Container.Controls[i].Width - 1; //-1 pois posiciona melhor no form
                                 }
 
                                 break;

@@ -131,7 +131,6 @@ namespace GalleTra
         public void Lista_Servicos(List<string> oLista_Servicos, bool bClassificar_Descricao, bool bCaption)
         {
             ManagementClass mc = new ManagementClass("Win32_Service");
-            Funcoes_Arquivos arq = new Funcoes_Arquivos();
 
             foreach (ManagementObject mo in mc.GetInstances())
             {

@@ -410,10 +410,6 @@ namespace GalleTra
 
             try
             {
-                // Computed but not used in the reading below.
-                int numBytesToRead = Math.Min((int)oFileStream.Length, inumBytesToRead);
-                byte[] FileContents = new byte[numBytesToRead];
-
                 // Seeks to imaxBytesToRead bytes before the end, or to 0 for a shorter file. With
                 // a 5000-byte file and 1024, reading starts at 3976, which may be mid-line, so the
                 // first line sent can be partial.
@@ -558,9 +554,7 @@ namespace GalleTra
                 Array.Copy(Dados, 0, buffer, bufHeader.Length, Dados.Length);
 
                 // Blocking send; a partial send returns false without retrying the remainder.
-                int qtd = Soc.Send(buffer);
-                bool sucesso = qtd == buffer.Length;
-                return sucesso;
+                return Soc.Send(buffer) == buffer.Length;
             }
             catch (System.ObjectDisposedException)
             {
@@ -606,8 +600,7 @@ namespace GalleTra
 
             try
             {
-                string result = ((IPEndPoint)Soc.RemoteEndPoint).Address.ToString();
-                return result;
+                return ((IPEndPoint)Soc.RemoteEndPoint).Address.ToString();
             }
             catch (System.ObjectDisposedException)
             {
@@ -634,11 +627,8 @@ namespace GalleTra
 
             try
             {
-                string tmpString = ((IPEndPoint)Soc.RemoteEndPoint).Address.ToString();
                 // Reverse DNS lookup; it blocks and may throw when the address has no name.
-                IPHostEntry tmpEntry = Dns.GetHostEntry(tmpString);
-                string hostName = tmpEntry.HostName;
-                return hostName;
+                return Dns.GetHostEntry(((IPEndPoint)Soc.RemoteEndPoint).Address.ToString()).HostName;
             }
             catch (System.ObjectDisposedException)
             {
