@@ -36,7 +36,6 @@ public class ArquivosTests : IDisposable
         return sArquivo;
     }
 
-    // J10
     [Fact]
     public void Compacta_Com_Senha_E_Descompacta()
     {
@@ -129,7 +128,6 @@ public class ArquivosTests : IDisposable
             Assert.Equal(new[] { "SUB/y.sat", "x.sat" }, oZip.EntryFileNames.OrderBy(s => s, StringComparer.Ordinal).ToArray());
     }
 
-    // J11
     [Fact]
     public void Relaciona_Arquivos_Classificados()
     {
@@ -243,7 +241,6 @@ public class ArquivosTests : IDisposable
         Environment.SetEnvironmentVariable("TEMP", sTemp);
     }
 
-    // J12
     [Fact]
     public void Grava_Log_Diario()
     {

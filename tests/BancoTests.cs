@@ -45,7 +45,6 @@ public class BancoTests
         return oConexaoBD;
     }
 
-    // J1
     [Fact]
     public void Conecta_Pelo_Construtor_E_Pelos_Campos()
     {
@@ -131,7 +130,6 @@ public class BancoTests
         Assert.NotEqual("", sMensagem);
     }
 
-    // J2
     [Fact]
     public void Executa_Comandos()
     {
@@ -176,7 +174,6 @@ public class BancoTests
         oConexao.Close(ref sMensagem);
     }
 
-    // J3
     [Fact]
     public void Le_Com_BeltaroDataReader()
     {
@@ -252,7 +249,6 @@ public class BancoTests
         Assert.Equal(ConnectionState.Closed, ((SqlConnection)oConexao.Connection).State);
     }
 
-    // J4
     [Fact]
     public void Preenche_DataSet()
     {
@@ -282,7 +278,6 @@ public class BancoTests
         oConexao.Close(ref sMensagem);
     }
 
-    // J5
     [Fact]
     public void Transacao_Desfeita_E_Confirmada()
     {
@@ -321,7 +316,6 @@ public class BancoTests
         oOutra.Close(ref sMensagem);
     }
 
-    // J6
     [Fact]
     public void Select_Com_Top_E_Nolock_Limita_As_Linhas()
     {

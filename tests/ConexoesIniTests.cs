@@ -26,7 +26,6 @@ public class ConexoesIniTests : IDisposable
         return oConexaoBD;
     }
 
-    // J7
     [Fact]
     public void Salva_E_Monta_Conexoes_Ordenadas_Por_Nome()
     {

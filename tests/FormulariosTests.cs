@@ -32,7 +32,6 @@ public class FormulariosTests
         return sRetorno;
     }
 
-    // J18
     [Fact]
     public void InputBox_Devolve_O_Texto_Digitado()
     {
@@ -70,7 +69,6 @@ public class FormulariosTests
         Assert.Equal("segredo", sRetorno);
     }
 
-    // J19
     [Fact]
     public void Listas_E_Grades()
     {
@@ -179,14 +177,13 @@ public class FormulariosTests
         Assert.True(oInterface.Join(10000));
     }
 
-    // J20
     [Fact]
     public void Ping_No_Proprio_Computador()
     {
         Assert.StartsWith(" Status: Success Address: 127.0.0.1", Funcoes_Formulario.Ping("127.0.0.1", 2000));
     }
 
-    // J21: sem o gerenciador de serviços do Windows, só o caminho de erro. Sob o Mono o próprio
+    // Sem o gerenciador de serviços do Windows, só o caminho de erro. Sob o Mono o próprio
     // construtor já esbarra no ServiceController (NotImplementedException), então o objeto é criado
     // sem ele.
     [Fact]

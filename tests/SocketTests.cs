@@ -74,7 +74,6 @@ public class SocketTests
         }
     }
 
-    // J8
     [Fact]
     public void Servidor_E_Clientes_Trocam_Mensagens_Inteiras()
     {
@@ -259,7 +258,6 @@ public class SocketTests
         oFila.Close();
     }
 
-    // J9
     [Fact]
     public void Envia_As_Ultimas_Linhas_Do_Arquivo_De_Monitoracao()
     {

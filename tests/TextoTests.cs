@@ -11,7 +11,6 @@ public class TextoTests
 {
     private Funcoes oFuncoes = new Funcoes();
 
-    // J13
     [Fact]
     public void Cpf_Cnpj_Valida_E_Formata()
     {
@@ -49,7 +48,6 @@ public class TextoTests
         Assert.Equal("112223330001819", oCpf_Cnpj.Formata_CNPJCPF("112223330001819"));
     }
 
-    // J14
     [Fact]
     public void Hexadecimal_Ida_E_Volta()
     {
@@ -69,7 +67,6 @@ public class TextoTests
         Assert.Equal(65, oFuncoes.toASCII('A'));
     }
 
-    // J15
     [Fact]
     public void Texto_SQL()
     {
@@ -135,7 +132,6 @@ public class TextoTests
         Assert.Equal("Campos e valores não tem o mesmo tamanho", sMensagem);
     }
 
-    // J16
     [Fact]
     public void Conversao_De_Texto_Em_Numero_E_Data()
     {
@@ -257,7 +253,6 @@ public class TextoTests
         Assert.Equal(Funcoes.iMINIMO_THREAD + 1, oFuncoes.Seleciona_Numero_Thread(65535));
     }
 
-    // J17
     [Fact]
     public void Outros_Auxiliares_De_Texto()
     {
