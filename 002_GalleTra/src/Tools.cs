@@ -7,13 +7,8 @@ namespace Beltaro.Tools
     /// </summary>
     public static class Extensoes
     {
-        public static bool IsNullOrEmpty(this string sValor)
-        {
-            return string.IsNullOrEmpty(sValor);
-        }
-
         /// <summary>
-        /// Nulo, ou um objeto cujo texto é vazio.
+        /// Nulo, ou um objeto cujo texto é vazio (um texto vazio também).
         /// </summary>
         public static bool IsNullOrEmpty(this object oValor)
         {
